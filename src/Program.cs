@@ -121,7 +121,12 @@ namespace EllaLix
                             if (frmDriverInstallation.ShowDialog() == DialogResult.OK)
                             {
                                 // 启动驱动安装程序（需要管理员权限）
-                                System.Diagnostics.Process.Start(driverInstaller);
+                                System.Diagnostics.Process.Start(driverInstaller).WaitForExit();
+                                // The notice asks to connect the adapter and open the program again.
+                                using (FrmDriverInstallTip frmDriverInstallTip = new FrmDriverInstallTip())
+                                {
+                                    frmDriverInstallTip.ShowDialog();
+                                }
                                 return;
                             }
                         }
