@@ -7,9 +7,9 @@ namespace EllaLix
     {
         public static void OpenUrl(string urlName)
         {
-            // The value comes from the SETUP section of Setup.ini. A missing key yields "" and
+            // The value comes from the SETUP section of SETUP.INI. A missing key yields "" and
             // nothing is opened.
-            string urlValue = IniHelper.ReadString(Device.root_dir + "\\ConfigurationFiles\\Setup.ini", "SETUP", urlName, "");
+            string urlValue = IniHelper.ReadString(Device.root_dir + "\\ConfigurationFiles\\SETUP.INI", "SETUP", urlName, "");
 
             try
             {
