@@ -209,8 +209,10 @@ namespace EllaLix
             // The SPI FLASH row is only for models with two firmware files.
             for (int type = 1; type <= 2; type++)
             {
-                firmwarePanels[type - 1].Visible = type == 1 || ProductInfo.binFile == 2;
-                if (firmwarePanels[type - 1].Visible)
+                // Visible reads false while devicePanel is still hidden, so the flag is kept here.
+                bool shown = type == 1 || ProductInfo.binFile == 2;
+                firmwarePanels[type - 1].Visible = shown;
+                if (shown)
                 {
                     firmwareLabels[type - 1].Text = firmwareFile.Get_Firmware_File(type);
                 }
