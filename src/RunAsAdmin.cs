@@ -47,8 +47,8 @@ namespace EllaLix
 
         public static Process RunningInstance()
         {
-            // Processes are matched by name; the path test compares this assembly's path with the
-            // current process's own module, not the other process's.
+            // Processes are matched by name, then by the path of the other process's main module,
+            // so a program of the same name in another folder is not taken for this one.
             Process current = Process.GetCurrentProcess();
             Process[] processesByName = Process.GetProcessesByName(current.ProcessName);
             Process[] array = processesByName;
@@ -57,7 +57,7 @@ namespace EllaLix
                 Process process = array[i];
                 if (process.Id != current.Id 
                     && Assembly.GetExecutingAssembly().Location.Replace("//", "\\") == 
-                    current.MainModule.FileName)
+                    process.MainModule.FileName)
                     return process;
             }
             return null;

@@ -25,7 +25,7 @@ namespace EllaLix
                 }
                 else if (System.IO.File.Exists(Device.root_dir + "\\" + urlValue))
                 {
-                    System.Diagnostics.Process.Start(urlValue);
+                    System.Diagnostics.Process.Start(Device.root_dir + "\\" + urlValue);
                 }
 
             }
