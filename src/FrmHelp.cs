@@ -13,6 +13,7 @@ namespace EllaLix
     {
         private PrivateFontCollection privateFonts;
         private Font customFont;
+        private Button btnClose;
 
         public FrmHelp()
         {
@@ -25,9 +26,8 @@ namespace EllaLix
             this.DoubleBuffered = true;
 
             privateFonts = new PrivateFontCollection();
-            // This path is based on the start-up folder, while the image paths below resolve
-            // against the current working directory. customFont needs at least one family to be
-            // loaded.
+            // This path and the image paths below are based on the start-up folder. customFont
+            // needs at least one family to be loaded.
             privateFonts.AddFontFile(Path.Combine(Application.StartupPath, "./font/Futura Book BT.ttf"));
             
             // 创建自定义字体
@@ -67,18 +67,18 @@ namespace EllaLix
             };
 
             // 背景图片
-            this.BackgroundImage = Image.FromFile("./Images/1x/infoback1.png");
+            this.BackgroundImage = Image.FromFile(Path.Combine(Application.StartupPath, "./Images/1x/infoback1.png"));
             // Stretch fits the picture to the 420x400 window whatever its own size.
             this.BackgroundImageLayout = ImageLayout.Stretch;
 
             // 关闭按钮
-            Button btnClose = new Button
+            btnClose = new Button
             {
                 Size = new Size(30, 30),
                 Location = new Point(this.Width - 40, 20),
                 FlatStyle = FlatStyle.Flat,
                 BackColor = Color.Transparent,
-                BackgroundImage = Image.FromFile("./Images/1x/closeButton-help.png"),
+                BackgroundImage = Image.FromFile(Path.Combine(Application.StartupPath, "./Images/1x/closeButton-help.png")),
                 BackgroundImageLayout = ImageLayout.Stretch
             };
             // Flat style with transparent hover and press colours leaves only the image visible.
@@ -160,6 +160,18 @@ namespace EllaLix
                 stepRow.Controls.Add(lblText);
                 stepsPanel.Controls.Add(stepRow);
             }
+        }
+
+        /// <summary>
+        /// Disposes the two pictures so the files held by Image.FromFile are released.
+        /// </summary>
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            base.OnFormClosing(e);
+            this.BackgroundImage?.Dispose();
+            this.BackgroundImage = null;
+            btnClose.BackgroundImage?.Dispose();
+            btnClose.BackgroundImage = null;
         }
     }
 
