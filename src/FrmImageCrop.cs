@@ -50,6 +50,7 @@ namespace EllaLix
         private bool isRotateButtonHovered = false;
         private ContextMenuStrip contextMenu;
         private bool isUpdating = false;
+        private PaintEventHandler loadedPreviewPaint; // 加载图片后的预览框边框
         private Point lastMousePosition;
         
         public class CustomProgressBar : ProgressBar
@@ -157,8 +158,8 @@ namespace EllaLix
 
                 // These images are loaded after InitializeForm and LoadImage. If anything earlier
                 // throws, the rotate button images stay null and the button is simply not drawn.
-                rotateButtonImage = Image.FromFile("./Images/1x/rotate.png");
-                rotateButtonHoverImage = Image.FromFile("./Images/1x/rotate2.png");
+                rotateButtonImage = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/1x/rotate.png"));
+                rotateButtonHoverImage = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/1x/rotate2.png"));
             }
             catch (Exception ex)
             {
@@ -222,8 +223,10 @@ namespace EllaLix
             base.OnPaint(e);
 
             // 绘制窗口边框
-            Pen borderPen = new Pen(Color.LightGray, 1);
-            e.Graphics.DrawRectangle(borderPen, 0, 0, this.Width - 1, this.Height - 1);
+            using (Pen borderPen = new Pen(Color.LightGray, 1))
+            {
+                e.Graphics.DrawRectangle(borderPen, 0, 0, this.Width - 1, this.Height - 1);
+            }
         }
 
         private void InitializeForm()
@@ -237,7 +240,7 @@ namespace EllaLix
             this.Size = new Size(1160, 837);
 
             // 添加设置图标的代码
-            this.Icon = new System.Drawing.Icon("./Images/MelneNo.ico");
+            this.Icon = new System.Drawing.Icon(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/MelneNo.ico"));
   
 
             // 绑定鼠标事件，允许拖动整个画面
@@ -258,10 +261,10 @@ namespace EllaLix
             
 
             // 添加关闭按钮
-            var closeButtonImage = Image.FromFile("./Images/1x/closeButton.png");
-            var closeButtonHoverImage = Image.FromFile("./Images/1x/closeButton2.png");
-            var helpButtonImage = Image.FromFile("./Images/1x/helpButton.png");
-            var helpButtonHoverImage = Image.FromFile("./Images/1x/helpButton2.png");
+            var closeButtonImage = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/1x/closeButton.png"));
+            var closeButtonHoverImage = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/1x/closeButton2.png"));
+            var helpButtonImage = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/1x/helpButton.png"));
+            var helpButtonHoverImage = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/1x/helpButton2.png"));
 
             Button closeButton = new Button
             {
@@ -335,7 +338,7 @@ namespace EllaLix
                 path.AddArc(0, panel.Height - radius, radius, radius, 90, 90);
                 path.CloseAllFigures();
                 panel.Region = new Region(path);
-                panel.BackgroundImage = Image.FromFile("./Images/1x/infoback1.png");
+                panel.BackgroundImage = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/1x/infoback1.png"));
                 panel.BackgroundImageLayout = ImageLayout.Stretch;
 
                 overlayPanel.Controls.Add(panel);
@@ -347,7 +350,7 @@ namespace EllaLix
                     Location = new Point(panel.Width - 40, 20),
                     FlatStyle = FlatStyle.Flat,
                     BackColor = Color.Transparent,
-                    BackgroundImage = Image.FromFile("./Images/1x/closeButton-help.png"),
+                    BackgroundImage = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/1x/closeButton-help.png")),
                     BackgroundImageLayout = ImageLayout.Stretch
                 };
                 closeX.FlatAppearance.BorderSize = 0;
@@ -360,6 +363,12 @@ namespace EllaLix
                     overlayPanel.Dispose();
                 };
                 panel.Controls.Add(closeX);
+                // The two pictures are loaded on every opening and released with the overlay.
+                overlayPanel.Disposed += (sender, args) =>
+                {
+                    panel.BackgroundImage.Dispose();
+                    closeX.BackgroundImage.Dispose();
+                };
                 
                 var headerLabel = new Label
                 {
@@ -528,7 +537,7 @@ namespace EllaLix
                 Height = 426,
                 BackColor = Color.FromArgb(30, 30, 30),
                 Location = new Point(70, clientHeight / 2 - 200),  // 位置和之前一样
-                BackgroundImage = Image.FromFile("./Images/1x/background-L.png"),
+                BackgroundImage = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/1x/background-L.png")),
                 BackgroundImageLayout = ImageLayout.Stretch
             };
             this.Controls.Add(leftPanel);
@@ -574,8 +583,8 @@ namespace EllaLix
             int labelWidth = lblTheme.PreferredWidth; // 标签的实际宽度
             // ---------------------------------------------
             // 添加按钮
-            var buttonBackgroundDefault = Image.FromFile("./Images/1x/theme.png");  // 默认背景
-            var buttonBackgroundHover = Image.FromFile("./Images/1x/theme2.png");  // 悬停背景
+            var buttonBackgroundDefault = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/1x/theme.png"));  // 默认背景
+            var buttonBackgroundHover = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/1x/theme2.png"));  // 悬停背景
 
             Button btnThemeSelector = new Button
             {
@@ -709,8 +718,8 @@ namespace EllaLix
             leftPanel.Controls.Add(lblImageSelect); // 添加到左侧面板
 
             // 定义按钮背景图片
-            var resetButtonBackgroundDefault = Image.FromFile("./Images/1x/loadimage.png");  // 默认背景图片
-            var resetButtonBackgroundHover = Image.FromFile("./Images/1x/loadimage2.png");    // 悬停背景图片
+            var resetButtonBackgroundDefault = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/1x/loadimage.png"));  // 默认背景图片
+            var resetButtonBackgroundHover = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/1x/loadimage2.png"));    // 悬停背景图片
 
             // 添加重置按钮
             Button btnReset = new Button
@@ -783,7 +792,7 @@ namespace EllaLix
             leftPanel.Controls.Add(previewBox); // 添加到左侧面板
 
             // 加载上传按钮的图片
-            var uploadImage = Image.FromFile("./Images/1x/upload.png");
+            var uploadImage = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/1x/upload.png"));
 
             // 上传按钮
             btnUpload = new Button
@@ -844,9 +853,10 @@ namespace EllaLix
                     // 绘制文本
                     string text = "UPLOAD";
                     using (var textBrush = new SolidBrush(btnUpload.ForeColor))
+                    using (var textFont = new Font(customrubikFont.FontFamily, 13))
                     {
-                        SizeF textSize = e.Graphics.MeasureString(text, customrubikFont);
-                        e.Graphics.DrawString(text, new Font(customrubikFont.FontFamily, 13), textBrush,
+                        SizeF textSize = e.Graphics.MeasureString(text, textFont);
+                        e.Graphics.DrawString(text, textFont, textBrush,
                             (btnUpload.Width - textSize.Width) / 2,
                             (btnUpload.Height - textSize.Height) / 2);
                     }
@@ -1059,6 +1069,9 @@ namespace EllaLix
                 // 加载原始图片
                 using (Image img = Image.FromFile(imagePath))
                 {
+                    // The previous picture is released once the new file has decoded.
+                    originalImage?.Dispose();
+                    originalImage = null;
                     int imgWidth = img.Width;
                     int imgHeight = img.Height;
 
@@ -1115,6 +1128,7 @@ namespace EllaLix
                         gr.SmoothingMode = SmoothingMode.HighQuality;
                         gr.DrawImage(originalImage, 0, 0, width, height);
                     }
+                    originalImage.Dispose();
                     originalImage = resizedImage; // 替换为调整后的图片
                 }
 
@@ -1421,15 +1435,6 @@ namespace EllaLix
             float sampleWidth = cropArea.Width / zoomFactor;
             float sampleHeight = cropArea.Height / zoomFactor;
 
-            // 动态调整采样区域
-            if (originalImage.Width < cropArea.Width || originalImage.Height < cropArea.Height)
-            {
-                sampleX = 0;
-                sampleY = 0;
-                sampleWidth = Math.Min(originalImage.Width, cropArea.Width);
-                sampleHeight = Math.Min(originalImage.Height, cropArea.Height);
-            }
-
             try
             {
                 // 创建预览框位图
@@ -1454,6 +1459,7 @@ namespace EllaLix
                 previewBox.Image = previewBitmap;
 
                 // 保存裁剪后的图像
+                CroppedImage?.Dispose();
                 CroppedImage = previewBitmap;
 
                 // 更新上传按钮
@@ -1476,6 +1482,9 @@ namespace EllaLix
                 {
                     currentImagePath = openFileDialog.FileName; // 更新路径
                     LoadImage(currentImagePath); // 加载新图片
+                    // LoadImage has reported a file that failed to load; with no image before it,
+                    // there is none now.
+                    if (originalImage == null) return;
 
                     // 获取加载后图片的宽和高
                     int width = originalImage.Width;
@@ -1495,7 +1504,8 @@ namespace EllaLix
                     UpdatePreviewWithCrop(); // 更新预览区域以反映裁剪区域的新位置
                                              // 处理预览框的裁剪
                     previewBox.Paint -= PreviewBox_Paint; // 解绑旧的 Paint 方法
-                      previewBox.Paint += (s, pe) =>
+                    previewBox.Paint -= loadedPreviewPaint;
+                    loadedPreviewPaint = (s, pe) =>
                     {
                         using (Pen borderPen = new Pen(Color.SpringGreen, 2))
                         {
@@ -1503,6 +1513,7 @@ namespace EllaLix
                             pe.Graphics.DrawRectangle(borderPen, borderPen.Width / 2, borderPen.Width / 2, previewBox.Width - borderPen.Width, previewBox.Height - borderPen.Width);
                         }
                     };
+                    previewBox.Paint += loadedPreviewPaint;
                     previewBox.Invalidate(); // 刷新预览框
                     
                 }
@@ -1558,7 +1569,7 @@ namespace EllaLix
                     serverUpdate_upload.SendImageUploadCommand(binFilePath, imagePosition);
                     btnUpload.Enabled = true;
              
-                    FrmCustomMessageBox messageBox = new FrmCustomMessageBox("Upload Successful！", serverUpdate_upload, this);
+                    FrmCustomMessageBox messageBox = new FrmCustomMessageBox(Result.UPDATE_STATUS ? "Upload Successful！" : "Upload Failed: " + Result.ERROR, serverUpdate_upload, this);
                     messageBox.ShowDialog();
 
                 }
