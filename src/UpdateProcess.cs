@@ -23,7 +23,7 @@ namespace EllaLix
             {
                 // Clear buffer before sending
                 Uart.DiscardInBuffer();
-                receiveData = "";
+                lock (receiveLock) receiveData = "";
 
                 // This allows up to 2 tries × 5 polls × 0.5 s, about 5 s in total.
                 int maxRetryCount = 2; // Retry sending 'bbb' command up to 2 times
@@ -94,7 +94,7 @@ namespace EllaLix
                 {
                     // Clear buffer before sending
                     Uart.DiscardInBuffer();
-                    receiveData = "";
+                    lock (receiveLock) receiveData = "";
 
                     int maxRetryCount = 3; // Retry sending 'bbb' command up to 3 times
                     bool awakenSuccess = false;
@@ -256,13 +256,18 @@ namespace EllaLix
 
                 // Once more than 2048 hex characters have built up, history is dropped so the
                 // buffer cannot grow without bound. A reply split across the reset can be lost.
-                if (receiveData.Length > 2048)
+                // Locked with the clears on the main thread, so a clear can't be undone by an
+                // append that read the text before it.
+                lock (receiveLock)
                 {
-                    receiveData = "";
-                }
+                    if (receiveData.Length > 2048)
+                    {
+                        receiveData = "";
+                    }
 
-                receiveData += hexString;
-                Device.uart_recv_data = receiveData;
+                    receiveData += hexString;
+                    Device.uart_recv_data = receiveData;
+                }
 
                 string currentTime = DateTime.Now.ToString("HH:mm:ss.fff");
                 Console.WriteLine("Recv " + currentTime + "     " + receiveData);
@@ -280,7 +285,7 @@ namespace EllaLix
         {
             try
             {
-                receiveData = "";
+                lock (receiveLock) receiveData = "";
 
                 string currentTime = DateTime.Now.ToString("HH:mm:ss.fff");
                 Console.WriteLine("Send " + currentTime + "  >  " + hexCmd);
@@ -299,7 +304,7 @@ namespace EllaLix
         {
             try
             {
-                receiveData = "";
+                lock (receiveLock) receiveData = "";
                 string currentTime = DateTime.Now.ToString("HH:mm:ss.fff");
                 Console.WriteLine("Send " + currentTime + "  >  " + ConvertType.Bytes2Hex(byteCmd));
                 
@@ -337,6 +342,7 @@ namespace EllaLix
 
         private int receiveCount;
         private string receiveData = "";
+        private readonly object receiveLock = new object();
         private string firmware_file = "";
         private System.Collections.Generic.List<string> lstData = new System.Collections.Generic.List<string>();
         private System.IO.Ports.SerialPort Uart;
@@ -473,8 +479,8 @@ namespace EllaLix
                                         }
                                     }
                                 }
-                                TimeDelay.Delay(1000);
                             }
+                            TimeDelay.Delay(1000);
                         }
 
                     }
@@ -527,13 +533,13 @@ namespace EllaLix
                     return;
                 }
 
-                // Exceptions are swallowed, leaving UPDATE_STATUS false and Result.ERROR
-                // unchanged.
+                // An exception leaves UPDATE_STATUS false, with its message in Result.ERROR.
                 Result.UPDATE_STATUS = Start_Update(firmwareType);
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Result.ERROR = ex.Message;
             }
             finally
             {
@@ -607,6 +613,10 @@ namespace EllaLix
                 Write(new byte[] { triggerCommand });
 
                 Result.UPDATE_STATUS = Start_ImageUpload();
+                if (!Result.UPDATE_STATUS)
+                {
+                    return;
+                }
 
                 // 更新进度条
                 UpdateProgressBarRandomly(30, 70);  // 第一段进度
@@ -648,7 +658,7 @@ namespace EllaLix
                 // handshake starts.
                 TimeDelay.Delay(1500);  // 等待设备准备好接收图片
                 Uart.DiscardInBuffer();
-                receiveData = "";
+                lock (receiveLock) receiveData = "";
 
                 // 握手过程，确保设备准备好
                 if (!Check_C(150))
@@ -783,7 +793,7 @@ namespace EllaLix
                 // stale text cannot satisfy the 'C' check below.
                 TimeDelay.Delay(1500);
                 Uart.DiscardInBuffer();
-                receiveData = "";
+                lock (receiveLock) receiveData = "";
 
                 // 150 polls gives the handshake about 1.5 s.
                 if (!Check_C(150))
@@ -865,6 +875,7 @@ namespace EllaLix
             // example, a 5000-byte file gives "5000 <fwTimestamp> 0". Every byte left after that
             // stays zero.
             string length = fs.Length.ToString() + " " + FirmwareFile.fwTimestamp + " 0";
+            fs.Dispose();
 
             //文件名称加入数组
             int i;
@@ -993,6 +1004,7 @@ namespace EllaLix
             int numBytesToRead = System.Convert.ToInt32(fs.Length);
             dataBuffer = new byte[numBytesToRead];
             fs.Read(dataBuffer, 0, numBytesToRead);
+            fs.Dispose();
 
             int count = 0;
             // The file is cut into 1024-byte STX packets while more than 1024 bytes remain. The
