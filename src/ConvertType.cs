@@ -53,8 +53,9 @@ namespace EllaLix
         /// </summary>
         public static string HexToString(string hex)
         {
-            // Expects hex with no spaces; two characters per byte, so "4142" gives two bytes, and
-            // a trailing odd character is ignored.
+            // Spaces are removed first, as in Hex2Bytes; two characters per byte, so "41 42" gives
+            // two bytes, and a trailing odd character is ignored.
+            hex = hex.Replace(" ", "");
             byte[] bytes = new byte[hex.Length / 2];
             string strResult = string.Empty;
 

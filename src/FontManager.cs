@@ -23,6 +23,7 @@ public class FontManager
         // 将字体资源加载到内存
         byte[] fontData = new byte[fontStream.Length];
         fontStream.Read(fontData, 0, fontData.Length);
+        fontStream.Dispose();
 
         // 分配非托管内存
         IntPtr fontMemory = Marshal.AllocCoTaskMem(fontData.Length);

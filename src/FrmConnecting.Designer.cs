@@ -11,6 +11,12 @@ namespace EllaLix
                 components.Dispose();
             }
             base.Dispose(disposing);
+            // The memory font goes once the controls that use it are gone.
+            if (disposing)
+            {
+                pfc.Dispose();
+                System.Runtime.InteropServices.Marshal.FreeCoTaskMem(fontBuffer);
+            }
         }
 
         private void InitializeComponent()

@@ -10,7 +10,7 @@ namespace EllaLix
         Image    m_imgImage;
         EventHandler   m_evthdlAnimator;
 
-        static IntPtr fontBuffer;
+        IntPtr fontBuffer;
 
         System.Drawing.Text.PrivateFontCollection pfc = new System.Drawing.Text.PrivateFontCollection();
 
@@ -46,7 +46,7 @@ namespace EllaLix
             byte[] fontData = Properties.Resources.FontRegular;
 
             // The memory font data must stay at this address while the collection uses it, so the
-            // buffer is kept in a static field and not freed here.
+            // buffer is kept in a field and freed only when the form is disposed.
             fontBuffer = Marshal.AllocCoTaskMem(fontData.Length);
             Marshal.Copy(fontData, 0, fontBuffer, fontData.Length);
 
@@ -67,6 +67,7 @@ namespace EllaLix
                 // Unregisters from ImageAnimator before dropping the image so no more frame
                 // callbacks invalidate a closing form.
                 this.StopAnimate();
+                m_imgImage.Dispose();
                 m_imgImage = null;
             }               
         }

@@ -15,7 +15,7 @@ namespace EllaLix
     /// </summary>
     public class FrmImageConnecting : Form
     {
-        private static IntPtr fontBuffer;
+        private IntPtr fontBuffer;
 
         private Image m_imgImage;
 
@@ -76,8 +76,8 @@ namespace EllaLix
                 {
                     await Task.Delay(1000);
                     // The delay runs on a pool thread, so Close must be marshalled back to the UI
-                    // thread.
-                    Invoke((Action)delegate
+                    // thread, unless the timer has closed the form meanwhile.
+                    if (!IsDisposed) Invoke((Action)delegate
                     {
                         Close();
                     });
@@ -95,7 +95,7 @@ namespace EllaLix
         {
             byte[] fontRegular = Resources.FontRegular;
             // The font data must stay allocated while pfc uses it, so the buffer is kept in a
-            // field.
+            // field and freed when the form is disposed.
             fontBuffer = Marshal.AllocCoTaskMem(fontRegular.Length);
             Marshal.Copy(fontRegular, 0, fontBuffer, fontRegular.Length);
             pfc.AddMemoryFont(fontBuffer, fontRegular.Length);
@@ -111,6 +111,7 @@ namespace EllaLix
                 // Animation is stopped before the image is dropped so the animator stops calling
                 // back into this form.
                 StopAnimate();
+                m_imgImage.Dispose();
                 m_imgImage = null;
             }
         }
@@ -182,6 +183,12 @@ namespace EllaLix
                 components.Dispose();
             }
             base.Dispose(disposing);
+            // The memory font goes once the controls that use it are gone.
+            if (disposing)
+            {
+                pfc.Dispose();
+                Marshal.FreeCoTaskMem(fontBuffer);
+            }
         }
 
         private void InitializeComponent()
