@@ -199,6 +199,7 @@ namespace EllaLix
 
             lblModel.Text = ProductInfo.modelName;
             string imagePath = Path.Combine(Device.root_dir, ProductInfo.image);
+            pictureProduct.Image?.Dispose();
             pictureProduct.Image = File.Exists(imagePath) ? Image.FromFile(imagePath) : null;
             lblVersion.Text = "Firmware Version: " + ProductInfo.currentFwVersion;
             if (ProductInfo.binFile == 2)
