@@ -60,12 +60,12 @@ namespace EllaLix
             return temp;
         }
 
-        private static ushort GetCRC16(ushort crcIn, byte bytee)
+        private static ushort GetCRC16(ushort crcIn, byte dataByte)
         {
             uint crcOut = crcIn;
             // Bit 8 is a marker: after eight shifts it reaches bit 16 and ends the loop, so
             // exactly eight data bits are processed, most significant first.
-            uint byteU32 = (uint)(bytee | 0x100);
+            uint byteU32 = (uint)(dataByte | 0x100);
 
             do
             {

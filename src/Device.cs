@@ -11,7 +11,7 @@ namespace EllaLix
         /// <summary>
         /// Default used when SETUP.INI gives no baud rate or zero.
         /// </summary>
-        public static int baurRate = 921600;
+        public static int baudRate = 921600;
         public static string[] portList;
 
         public static string uart_recv_data = "";
@@ -38,7 +38,7 @@ namespace EllaLix
 
             int readBaudrate = IniHelper.ReadInt(fileName, "SETUP", "BAUD_RATE", "");
             // A missing or zero BAUD_RATE falls back to 921600.
-            baurRate = readBaudrate == 0 ? 921600 : readBaudrate;
+            baudRate = readBaudrate == 0 ? 921600 : readBaudrate;
         }
 
 

@@ -38,8 +38,8 @@ namespace EllaLix
         {
             // Allows only letters, digits, space, backslash and : . / _ -; an empty string fails
             // because of the + quantifier.
-            Regex regix = new Regex(@"^[\\a-z0-9A-Z :./_-]+$");
-            if (regix.Match(text).Success)
+            Regex regex = new Regex(@"^[\\a-z0-9A-Z :./_-]+$");
+            if (regex.Match(text).Success)
                 return true;
 
             return false;

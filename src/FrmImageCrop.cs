@@ -43,7 +43,7 @@ namespace EllaLix
         private PrivateFontCollection privateFonts;
         private PrivateFontCollection rubikFonts;
         private Font customFont;       //Futura
-        private Font customrubikFont;  //Rubik
+        private Font customRubikFont;  //Rubik
         private Rectangle rotateButtonArea;
         private Image rotateButtonImage;
         private Image rotateButtonHoverImage;
@@ -138,7 +138,7 @@ namespace EllaLix
                 }
 
                 // 初始化自定义字体
-                customrubikFont = new Font(rubikFonts.Families[0], 10);
+                customRubikFont = new Font(rubikFonts.Families[0], 10);
 
                 InitializeForm();
 
@@ -594,7 +594,7 @@ namespace EllaLix
                 Height = 30,
                 BackColor = Color.Transparent,
                 FlatStyle = FlatStyle.Flat,
-                Font = new Font(customrubikFont.FontFamily, 13),
+                Font = new Font(customRubikFont.FontFamily, 13),
                 BackgroundImage = buttonBackgroundDefault,
                 BackgroundImageLayout = ImageLayout.Stretch,
                 TextAlign = ContentAlignment.MiddleCenter
@@ -633,7 +633,7 @@ namespace EllaLix
                     Text = theme,
                     BackColor = Color.White, // 默认背景颜色
                     ForeColor = Color.Black, // 默认字体颜色（黑色）
-                    Font = new Font(customrubikFont.FontFamily, 13), // 设置字体为 Rubik，13 号
+                    Font = new Font(customRubikFont.FontFamily, 13), // 设置字体为 Rubik，13 号
                     AutoSize = false,
                     Size = new Size(180, 30) // 菜单项高度 30px
                 };
@@ -730,7 +730,7 @@ namespace EllaLix
                 Height = 30,
                 BackColor = Color.Transparent,
                 FlatStyle = FlatStyle.Flat,
-                Font = new Font(customrubikFont.FontFamily, 13),
+                Font = new Font(customRubikFont.FontFamily, 13),
                 TextAlign = ContentAlignment.MiddleCenter, // 文本居中
                 BackgroundImage = resetButtonBackgroundDefault,  // 默认背景图片
                 BackgroundImageLayout = ImageLayout.Stretch
@@ -803,7 +803,7 @@ namespace EllaLix
                 BackColor = Color.Transparent,  // 设置背景色为透明
                 FlatStyle = FlatStyle.Flat,
                 ForeColor = Color.White , 
-                Font = customrubikFont ,
+                Font = customRubikFont ,
                 BackgroundImage = uploadImage,  // 设置按钮的背景图片
                 BackgroundImageLayout = ImageLayout.Stretch,  // 图片填充整个按钮区域
             };
@@ -853,7 +853,7 @@ namespace EllaLix
                     // 绘制文本
                     string text = "UPLOAD";
                     using (var textBrush = new SolidBrush(btnUpload.ForeColor))
-                    using (var textFont = new Font(customrubikFont.FontFamily, 13))
+                    using (var textFont = new Font(customRubikFont.FontFamily, 13))
                     {
                         SizeF textSize = e.Graphics.MeasureString(text, textFont);
                         e.Graphics.DrawString(text, textFont, textBrush,
@@ -1564,7 +1564,7 @@ namespace EllaLix
 
                     // Progress callbacks can arrive from another thread. UpdateProgressBar handles
                     // that through InvokeRequired.
-                    serverUpdate_upload.Upeate_Progress_Value += new UpdateProcess.Delegate_Upeate_Progress_Value(UpdateProgressBar);
+                    serverUpdate_upload.Update_Progress_Value += new UpdateProcess.Delegate_Update_Progress_Value(UpdateProgressBar);
                     // 发送 img_upload_cmd，传入文件路径、图片存储的字地址
                     serverUpdate_upload.SendImageUploadCommand(binFilePath, imagePosition);
                     btnUpload.Enabled = true;
@@ -1790,10 +1790,10 @@ namespace EllaLix
                 customFont.Dispose();
                 customFont = null;
             }
-            if (customrubikFont != null)
+            if (customRubikFont != null)
             {
-                customrubikFont.Dispose();
-                customrubikFont = null;
+                customRubikFont.Dispose();
+                customRubikFont = null;
             }
             if (privateFonts != null)
             {

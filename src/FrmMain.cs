@@ -204,7 +204,7 @@ namespace EllaLix
             lblVersion.Text = "Firmware Version: " + ProductInfo.currentFwVersion;
             if (ProductInfo.binFile == 2)
             {
-                lblVersion.Text += "\nUI Version: " + ProductInfo.currnetUiVersion;
+                lblVersion.Text += "\nUI Version: " + ProductInfo.currentUiVersion;
             }
 
             // The SPI FLASH row is only for models with two firmware files.

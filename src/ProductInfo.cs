@@ -14,7 +14,7 @@ namespace EllaLix
             ProductInfo.modelName = "";
             ProductInfo.currentModelKey = "";
             ProductInfo.currentFwVersion = "";
-            ProductInfo.currnetUiVersion = "";
+            ProductInfo.currentUiVersion = "";
         }
 
         public static string image = "";
@@ -33,6 +33,6 @@ namespace EllaLix
 
         public static string currentFwVersion = "";
 
-        public static string currnetUiVersion = "";
+        public static string currentUiVersion = "";
     }
 }

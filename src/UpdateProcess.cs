@@ -8,8 +8,8 @@ namespace EllaLix
     public class UpdateProcess
     {
         #region  委托声明
-        internal delegate void Delegate_Upeate_Progress_Value(int progressValue);
-        internal event Delegate_Upeate_Progress_Value Upeate_Progress_Value;
+        internal delegate void Delegate_Update_Progress_Value(int progressValue);
+        internal event Delegate_Update_Progress_Value Update_Progress_Value;
         #endregion
         public bool SendBBBCommand()
         {
@@ -191,7 +191,7 @@ namespace EllaLix
 
                 Uart.Encoding = System.Text.Encoding.Default;
                 Uart.PortName = Device.connectPortName;
-                Uart.BaudRate = Device.baurRate;
+                Uart.BaudRate = Device.baudRate;
                 Uart.Parity = System.IO.Ports.Parity.None;
                 Uart.StopBits = System.IO.Ports.StopBits.One;
                 Uart.DataBits = 8;
@@ -221,7 +221,7 @@ namespace EllaLix
 
                 Uart.Encoding = System.Text.Encoding.Default;
                 Uart.PortName = portName;
-                Uart.BaudRate = Device.baurRate;
+                Uart.BaudRate = Device.baudRate;
                 Uart.Parity = System.IO.Ports.Parity.None;
                 Uart.StopBits = System.IO.Ports.StopBits.One;
                 Uart.DataBits = 8;
@@ -411,10 +411,10 @@ namespace EllaLix
                                     lineCounter++;
                                     if (str.IndexOf("Model=") > -1)
                                     {
-                                        string[] filds = SplitHelper.GetStrFields(str).Split(',');
+                                        string[] fields = SplitHelper.GetStrFields(str).Split(',');
                                         // The section is the value of the first comma field of the
                                         // Model line. The number of bin files depends on it.
-                                        FirmwareFile.section = filds[0].Split('=')[1].Trim();
+                                        FirmwareFile.section = fields[0].Split('=')[1].Trim();
 
                                         FirmwareFile firmware_File = new FirmwareFile();
                                         ProductInfo.binFile = firmware_File.Get_Number_Of_BinFile();
@@ -427,15 +427,15 @@ namespace EllaLix
                                                 // Fields are matched by prefix. "UiVersion" does not
                                                 // start with "Version", so it never overwrites the
                                                 // firmware version.
-                                                for (int j = 0; j < filds.Length; j++)
+                                                for (int j = 0; j < fields.Length; j++)
                                                 {
-                                                    if (filds[j].StartsWith("Model"))
+                                                    if (fields[j].StartsWith("Model"))
                                                     {
-                                                        ProductInfo.currentModelKey = filds[j].Split('=')[1].Trim();
+                                                        ProductInfo.currentModelKey = fields[j].Split('=')[1].Trim();
                                                     }
-                                                    else if (filds[j].StartsWith("Version"))
+                                                    else if (fields[j].StartsWith("Version"))
                                                     {
-                                                        ProductInfo.currentFwVersion = filds[j].Split('=')[1].Trim();
+                                                        ProductInfo.currentFwVersion = fields[j].Split('=')[1].Trim();
                                                     }
                                                 }
                                                 Device.connectPortName = portName;
@@ -451,26 +451,26 @@ namespace EllaLix
                                             // before accepting it.
                                             if (str.IndexOf("Version=") > -1 && lineCounter < lines.Length - 1)
                                             {
-                                                for (int j = 0; j < filds.Length; j++)
+                                                for (int j = 0; j < fields.Length; j++)
                                                 {
-                                                    if (filds[j].StartsWith("Model"))
+                                                    if (fields[j].StartsWith("Model"))
                                                     {
-                                                        ProductInfo.currentModelKey = filds[j].Split('=')[1].Trim();
+                                                        ProductInfo.currentModelKey = fields[j].Split('=')[1].Trim();
                                                     }
-                                                    else if (filds[j].StartsWith("Version"))
+                                                    else if (fields[j].StartsWith("Version"))
                                                     {
-                                                        ProductInfo.currentFwVersion = filds[j].Split('=')[1].Trim();
+                                                        ProductInfo.currentFwVersion = fields[j].Split('=')[1].Trim();
                                                     }
-                                                    else if (filds[j].StartsWith("UiVersion"))
+                                                    else if (fields[j].StartsWith("UiVersion"))
                                                     {
-                                                        ProductInfo.currnetUiVersion = filds[j].Split('=')[1].Trim();
+                                                        ProductInfo.currentUiVersion = fields[j].Split('=')[1].Trim();
                                                     }
                                                 }
                                                 // A device that reports no UiVersion gets the
                                                 // placeholder "#.###".
-                                                if (ProductInfo.currnetUiVersion == "")
+                                                if (ProductInfo.currentUiVersion == "")
                                                 {
-                                                    ProductInfo.currnetUiVersion = "#.###";
+                                                    ProductInfo.currentUiVersion = "#.###";
                                                 }
                                                 Device.connectPortName = portName;
                                                 Result.CONNECT_STATUS = true;
@@ -646,12 +646,12 @@ namespace EllaLix
         {
             // This sends '4' after StartImageUpload has already sent the position command,
             // whatever that position was.
-            byte CommnadStart = 0x34;
+            byte CommandStart = 0x34;
 
             try
             {
                 // 发送触发指令
-                Write(new byte[] { CommnadStart });
+                Write(new byte[] { CommandStart });
                 TimeDelay.Delay(100);  // 等待响应
 
                 // The mode switch gets 1.6 s in total before old input is dropped and the
@@ -765,7 +765,7 @@ namespace EllaLix
 
                 // The event is raised on the calling thread. Handlers that touch controls need
                 // that thread to be the UI thread or must marshal.
-                Upeate_Progress_Value?.Invoke(currentProgress);  // 更新进度条
+                Update_Progress_Value?.Invoke(currentProgress);  // 更新进度条
                 System.Threading.Tasks.Task.Delay(100).Wait();   // 每次更新延迟0.1秒
             }
         }
@@ -777,16 +777,16 @@ namespace EllaLix
         {
             // '1' or '2' answers the device prompt "waiting 1 to update MCU,2 to update SPI
             // FLASH!". firmwareType 2 selects '2'; every other value selects '1'.
-            byte CommnadStart = 0x31;
+            byte CommandStart = 0x31;
             if (firmwareType == 2)
             {
-                CommnadStart = 0x32;
+                CommandStart = 0x32;
             }
             try
             {
                 for (int i = 0; i < 1; i++)
                 {
-                    Write(new byte[] { CommnadStart });
+                    Write(new byte[] { CommandStart });
                     TimeDelay.Delay(100);
                 }
                 // This waits for the device to switch modes. The input buffer is then discarded so

@@ -60,12 +60,12 @@ namespace EllaLix.Tests
         public void A_fixed_port_pins_the_port_list_and_a_missing_baud_rate_gives_921600()
         {
             TempRoot.Create("[SETUP]\nFIXED_PORT=1\nPORT_NAME=COM7\n", "");
-            Device.baurRate = 9600;
+            Device.baudRate = 9600;
 
             Device.Get_Device_Info();
 
             Assert.Equal(new[] { "COM7" }, Device.portList);
-            Assert.Equal(921600, Device.baurRate);
+            Assert.Equal(921600, Device.baudRate);
         }
     }
 
