@@ -50,14 +50,14 @@ namespace EllaLix
             ushort[] sumArray = Regex.Split(sum16, @"(?<=\G\w{2})", RegexOptions.IgnorePatternWhitespace)
                                   .Where(a => !string.IsNullOrEmpty(a)).Select(a => Convert.ToUInt16(a, 16)).ToArray();
 
-            byte[] temp = new byte[sumArray.Length];
+            byte[] crcBytes = new byte[sumArray.Length];
 
             for (int j = 0; j < sumArray.Length; j++)
             {
-                temp[j] = (byte)sumArray[j];
+                crcBytes[j] = (byte)sumArray[j];
             }
 
-            return temp;
+            return crcBytes;
         }
 
         private static ushort GetCRC16(ushort crcIn, byte dataByte)

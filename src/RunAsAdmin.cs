@@ -51,10 +51,9 @@ namespace EllaLix
             // so a program of the same name in another folder is not taken for this one.
             Process current = Process.GetCurrentProcess();
             Process[] processesByName = Process.GetProcessesByName(current.ProcessName);
-            Process[] array = processesByName;
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < processesByName.Length; i++)
             {
-                Process process = array[i];
+                Process process = processesByName[i];
                 if (process.Id != current.Id 
                     && Assembly.GetExecutingAssembly().Location.Replace("//", "\\") == 
                     process.MainModule.FileName)

@@ -12,15 +12,15 @@ namespace EllaLix
         /// </summary>
         public static string[] StringSplit(string strSource, string strSplit)
         {
-            string[] array = new string[1];
-            int num = strSource.IndexOf(strSplit, 0);
-            if (num < 0)
+            string[] pieces = new string[1];
+            int separatorIndex = strSource.IndexOf(strSplit, 0);
+            if (separatorIndex < 0)
             {
-                array[0] = strSource;
-                return array;
+                pieces[0] = strSource;
+                return pieces;
             }
-            array[0] = strSource.Substring(0, num);
-            return SplitHelper.StringSplit(strSource.Substring(num + strSplit.Length), strSplit, array);
+            pieces[0] = strSource.Substring(0, separatorIndex);
+            return SplitHelper.StringSplit(strSource.Substring(separatorIndex + strSplit.Length), strSplit, pieces);
         }
 
         /// <summary>
@@ -29,16 +29,16 @@ namespace EllaLix
         /// </summary>
         private static string[] StringSplit(string strSource, string strSplit, string[] attachArray)
         {
-            string[] array = new string[attachArray.Length + 1];
-            attachArray.CopyTo(array, 0);
-            int num = strSource.IndexOf(strSplit, 0);
-            if (num < 0)
+            string[] pieces = new string[attachArray.Length + 1];
+            attachArray.CopyTo(pieces, 0);
+            int separatorIndex = strSource.IndexOf(strSplit, 0);
+            if (separatorIndex < 0)
             {
-                array[attachArray.Length] = strSource;
-                return array;
+                pieces[attachArray.Length] = strSource;
+                return pieces;
             }
-            array[attachArray.Length] = strSource.Substring(0, num);
-            return SplitHelper.StringSplit(strSource.Substring(num + strSplit.Length), strSplit, array);
+            pieces[attachArray.Length] = strSource.Substring(0, separatorIndex);
+            return SplitHelper.StringSplit(strSource.Substring(separatorIndex + strSplit.Length), strSplit, pieces);
         }
 
         public static string GetStrFields(string strWords)

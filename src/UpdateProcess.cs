@@ -1036,19 +1036,19 @@ namespace EllaLix
                     data[2] = System.Convert.ToByte(NumBlockNot);
 
                     //传送的具体数据
-                    int jjj = 3;
+                    int packetIndex = 3;
                     int k = count;
-                    while (jjj < 1027)
+                    while (packetIndex < 1027)
                     {
-                        bufferSTX[jjj - 3] = dataBuffer[k];
-                        data[jjj] = dataBuffer[k];
-                        jjj++;
+                        bufferSTX[packetIndex - 3] = dataBuffer[k];
+                        data[packetIndex] = dataBuffer[k];
+                        packetIndex++;
                         k++;
                     }
 
                     crc16 = CRC16.ToXmodemCRC16(bufferSTX);
-                    data[jjj] = crc16[0];
-                    data[jjj + 1] = crc16[1];
+                    data[packetIndex] = crc16[0];
+                    data[packetIndex + 1] = crc16[1];
                     Insert_Data2List(data);
                     numBytesToRead -= STXdataSize;
                     count += STXdataSize;
@@ -1073,19 +1073,19 @@ namespace EllaLix
                     data[2] = System.Convert.ToByte(NumBlockNot);
 
                     //传送的具体数据
-                    int jjj = 3;
+                    int packetIndex = 3;
                     int z = count;
-                    while (jjj < 1027)
+                    while (packetIndex < 1027)
                     {
-                        bufferSTX[jjj - 3] = dataBuffer[z];
-                        data[jjj] = dataBuffer[z];
-                        jjj++;
+                        bufferSTX[packetIndex - 3] = dataBuffer[z];
+                        data[packetIndex] = dataBuffer[z];
+                        packetIndex++;
                         z++;
                     }
 
                     crc16 = CRC16.ToXmodemCRC16(bufferSTX);
-                    data[jjj] = crc16[0];
-                    data[jjj + 1] = crc16[1];
+                    data[packetIndex] = crc16[0];
+                    data[packetIndex + 1] = crc16[1];
                     Insert_Data2List(data);
                     numBytesToRead = 0;
                     count = 0;
