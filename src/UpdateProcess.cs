@@ -989,7 +989,7 @@ namespace EllaLix
             byte[] bufferSOH = new byte[SOHdataSize];
             byte[] bufferSTX = new byte[STXdataSize];
             // An SOH packet is 133 bytes: 3 header bytes, 128 data bytes and a 2-byte CRC.
-            byte[] orderSOH = new byte[135-2];
+            byte[] orderSOH = new byte[SOHdataSize+5];
 
             // An STX packet is 1029 bytes: 3 header bytes, 1024 data bytes and a 2-byte CRC. It is
             // reused for every STX block, which works because Insert_Data2List stores a hex copy.
@@ -1038,7 +1038,7 @@ namespace EllaLix
                     //传送的具体数据
                     int packetIndex = 3;
                     int k = count;
-                    while (packetIndex < 1027)
+                    while (packetIndex < STXdataSize+3)
                     {
                         bufferSTX[packetIndex - 3] = dataBuffer[k];
                         data[packetIndex] = dataBuffer[k];
@@ -1075,7 +1075,7 @@ namespace EllaLix
                     //传送的具体数据
                     int packetIndex = 3;
                     int z = count;
-                    while (packetIndex < 1027)
+                    while (packetIndex < STXdataSize+3)
                     {
                         bufferSTX[packetIndex - 3] = dataBuffer[z];
                         data[packetIndex] = dataBuffer[z];
@@ -1157,7 +1157,7 @@ namespace EllaLix
 
                     int ii = 3;
                     int z = count;
-                    while (ii < 131)
+                    while (ii < SOHdataSize+3)
                     {
                         bufferSOH[ii - 3] = dataBuffer[z];
                         orderSOH[ii] = dataBuffer[z];
@@ -1213,7 +1213,7 @@ namespace EllaLix
 
                     ii = 3;
                     z = 0;
-                    while (ii < 131)
+                    while (ii < SOHdataSize+3)
                     {
                         orderSOH[ii] = bufferSOH[z];
                         ii++;
@@ -1249,14 +1249,14 @@ namespace EllaLix
             // The closing packet is an all-zero block 0. In YMODEM batch mode this tells the
             // receiver there are no more files.
             byte[] endBuffer = new byte[SOHdataSize];//建立起始结束帧缓冲区
-            byte[] EndSend = new byte[135-2];//建立开始帧
+            byte[] EndSend = new byte[SOHdataSize+5];//建立开始帧
             byte[] CRC_16;
             EndSend[0] = Ymodem_SOH; //开始为Ymodem128数据包
             EndSend[1] = 0x00; //包数量 001
             EndSend[2] = 0xff; //包数量 取反
 
             int nLen = 3;
-            for (; nLen < 131; nLen++)
+            for (; nLen < SOHdataSize+3; nLen++)
             {
                 endBuffer[nLen-3] = 0x00;
                 EndSend[nLen] = 0x00; //传送数据初始化为0
@@ -1286,11 +1286,11 @@ namespace EllaLix
                 // clears receiveData, so only replies to the latest send count.
                 if (receiveData.IndexOf("06") > -1)
                 {
-                    result = 0x06;
+                    result = Ymodem_ACK;
                     break;
                 }
             }
-            if (result == 0x06) // 0x06 答应
+            if (result == Ymodem_ACK) // 0x06 答应
             {
                 return true;
             }
