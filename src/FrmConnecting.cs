@@ -137,7 +137,7 @@ namespace EllaLix
         private void TmrClose_Tick(object sender, EventArgs e)
         {
             // The form closes itself once another part of the program sets this shared flag.
-            if (Result.CLOSE_CONNECTING_FORM == true)
+            if (Result.CLOSE_CONNECTING_FORM)
             {
                 TmrClose.Enabled = false;
                 this.Close();

@@ -11,7 +11,6 @@ using System.Threading;
 using System.Runtime.InteropServices;
 using System.Net.Http;
 using System.Threading.Tasks;
-using EllaLix;
 
 namespace EllaLix
 {
@@ -66,7 +65,7 @@ namespace EllaLix
                 // The filled width is proportional to Value / Maximum, minus 4 for a 2-pixel inset
                 // on each side. Example: Value 50 of 100 in a 420-wide clip gives 206. At Value 0
                 // the width is −4, so nothing is filled.
-                rect.Width = (int)(rect.Width * ((double)Value / (double)Maximum)) - 4;
+                rect.Width = (int)(rect.Width * ((double)Value / Maximum)) - 4;
                 if (ProgressBarRenderer.IsSupported)
                     ProgressBarRenderer.DrawHorizontalBar(e.Graphics, e.ClipRectangle);
 
@@ -436,7 +435,7 @@ namespace EllaLix
                     // 标题设置
                     var titleLabel = new Label
                     {
-                        Text = $"{title}",
+                        Text = title,
                         Font = new Font(customFont.FontFamily, 11),
                         ForeColor = Color.White,
                         AutoSize = false,
@@ -456,7 +455,7 @@ namespace EllaLix
                     {
                         var contentLabel = new Label
                         {
-                            Text = $"{content}",
+                            Text = content,
                             Font = new Font(customFont.FontFamily, 10),
                             ForeColor = Color.White,
                             AutoSize = false,
@@ -480,11 +479,7 @@ namespace EllaLix
             };
             this.Controls.Add(helpButton);
 
-            // 获取 ClientSize
-            var clientSize = ClientSize;
-             
             // 调整图片容器的宽高比为屏幕比例
-            int clientWidth = ClientSize.Width;
             int clientHeight = ClientSize.Height;
             pictureBox = new PictureBox
             {
@@ -775,9 +770,6 @@ namespace EllaLix
                 AutoSize = true // 标签宽度根据文本内容自适应
             };
             leftPanel.Controls.Add(lblPreviewText2); // 添加到左侧面板
-
-            // Preview标签的宽度
-            int PreviewlabelWidth = lblPreview.PreferredWidth;
 
             // 添加预览框
             previewBox = new PictureBox
@@ -1357,7 +1349,7 @@ namespace EllaLix
                 pictureBox.Invalidate(rotateButtonArea);
             }
 
-            // 原有的拖动处理代码
+            // 拖动处理代码
             if (isDragging && originalImage != null)
             {
                 // The delta is measured from the last move event, not from the press point.
@@ -1425,8 +1417,6 @@ namespace EllaLix
 
 
             // 放大因子计算实际的图像采样区域是通过将裁剪区域的坐标和大小转换为图像的实际像素坐标和区域大小
-            int actualWidth = originalImage.Width * (int)zoomFactor;
-            int actualHeight = originalImage.Height * (int)zoomFactor;
             // Turns the on-screen crop frame into source-image pixels. The image is drawn at
             // imageOffset and scaled by zoomFactor, so example: frame left 90, offset -30, zoom 2
             // gives sampleX = 120 / 2 = 60, and a width of 350 / 2 = 175 source pixels.
@@ -1468,7 +1458,7 @@ namespace EllaLix
             }
             catch (Exception ex)
             {
-                // **捕获异常，输出错误信息**
+                // 捕获异常，输出错误信息
                 Console.WriteLine("Error in UpdatePreviewWithCrop: " + ex.Message);
             }
         }

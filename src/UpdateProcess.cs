@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Windows;
 using System.Windows.Forms;
 
 namespace EllaLix
@@ -510,7 +509,7 @@ namespace EllaLix
         /// <summary>
         /// 固件版本升级
         /// </summary>
-        /// <param name="firmwareType">20240909 新增更新升级固件类型区分</param>
+        /// <param name="firmwareType">升级固件类型：1 为 MCU，2 为 SPI FLASH</param>
         public void Start(int firmwareType)
         {
             Result.UPDATE_STATUS = false;
