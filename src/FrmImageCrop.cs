@@ -19,7 +19,7 @@ namespace EllaLix
         public Bitmap CroppedImage { get; private set; }
         private PictureBox pictureBox; // 图片预览框
         private PictureBox previewBox; // 预览裁剪后的图片
-        private Button btnReset; // 重置按钮
+        private Button btnLoadImage; // 加载图片按钮
         private Button btnUpload;  // 上传按钮
         private Rectangle cropArea; // 裁剪区域
         private bool isDragging = false; // 是否正在拖动图片
@@ -713,11 +713,11 @@ namespace EllaLix
             leftPanel.Controls.Add(lblImageSelect); // 添加到左侧面板
 
             // 定义按钮背景图片
-            var resetButtonBackgroundDefault = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/1x/loadimage.png"));  // 默认背景图片
-            var resetButtonBackgroundHover = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/1x/loadimage2.png"));    // 悬停背景图片
+            var loadImageButtonBackgroundDefault = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/1x/loadimage.png"));  // 默认背景图片
+            var loadImageButtonBackgroundHover = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "./Images/1x/loadimage2.png"));    // 悬停背景图片
 
-            // 添加重置按钮
-            Button btnReset = new Button
+            // 添加加载图片按钮
+            Button btnLoadImage = new Button
             {
                 Text = "LOAD IMAGE",
                 Location = new Point(lblTheme.Location.X + labelWidth + 10, 90),
@@ -727,26 +727,26 @@ namespace EllaLix
                 FlatStyle = FlatStyle.Flat,
                 Font = new Font(customRubikFont.FontFamily, 13),
                 TextAlign = ContentAlignment.MiddleCenter, // 文本居中
-                BackgroundImage = resetButtonBackgroundDefault,  // 默认背景图片
+                BackgroundImage = loadImageButtonBackgroundDefault,  // 默认背景图片
                 BackgroundImageLayout = ImageLayout.Stretch
             };
             // 移除按钮的默认边框和内边距
-            btnReset.FlatAppearance.BorderSize = 0;
-            btnReset.FlatAppearance.MouseOverBackColor = Color.Transparent;
-            btnReset.FlatAppearance.MouseDownBackColor = Color.Transparent;
+            btnLoadImage.FlatAppearance.BorderSize = 0;
+            btnLoadImage.FlatAppearance.MouseOverBackColor = Color.Transparent;
+            btnLoadImage.FlatAppearance.MouseDownBackColor = Color.Transparent;
             // 为按钮添加鼠标进入和离开事件，改变按钮背景图片
-            btnReset.MouseEnter += (s, e) =>
+            btnLoadImage.MouseEnter += (s, e) =>
             {
-                btnReset.BackgroundImage = resetButtonBackgroundHover;  // 鼠标悬停背景图片
+                btnLoadImage.BackgroundImage = loadImageButtonBackgroundHover;  // 鼠标悬停背景图片
             };
 
-            btnReset.MouseLeave += (s, e) =>
+            btnLoadImage.MouseLeave += (s, e) =>
             {
-                btnReset.BackgroundImage = resetButtonBackgroundDefault; // 鼠标离开背景图片
+                btnLoadImage.BackgroundImage = loadImageButtonBackgroundDefault; // 鼠标离开背景图片
             };
 
-            btnReset.Click += BtnReset_Click;
-            leftPanel.Controls.Add(btnReset); // 添加到左侧面板
+            btnLoadImage.Click += BtnLoadImage_Click;
+            leftPanel.Controls.Add(btnLoadImage); // 添加到左侧面板
 
             // 添加预览标签
             Label lblPreview = new Label
@@ -1052,7 +1052,7 @@ namespace EllaLix
         {
             if (string.IsNullOrEmpty(imagePath) || !File.Exists(imagePath))
             {
-                // This is thrown before the try block, so the constructor and BtnReset_Click get
+                // This is thrown before the try block, so the constructor and BtnLoadImage_Click get
                 // the exception instead of the message box.
                 throw new ArgumentException("Invalid image path or file does not exist.");
             }
@@ -1463,7 +1463,7 @@ namespace EllaLix
             }
         }
 
-        private void BtnReset_Click(object sender, EventArgs e)
+        private void BtnLoadImage_Click(object sender, EventArgs e)
         {
             using (OpenFileDialog openFileDialog = new OpenFileDialog())
             {
