@@ -1550,16 +1550,16 @@ namespace EllaLix
                     progressBarUpload.Value = 0;
                     progressBarUpload.Visible = true;
                     // 初始化更新
-                    UpdateProcess serverUpdate_upload = new UpdateProcess();
+                    UpdateProcess uploadProcess = new UpdateProcess();
 
                     // Progress callbacks can arrive from another thread. UpdateProgressBar handles
                     // that through InvokeRequired.
-                    serverUpdate_upload.Update_Progress_Value += new UpdateProcess.Delegate_Update_Progress_Value(UpdateProgressBar);
+                    uploadProcess.Update_Progress_Value += new UpdateProcess.Delegate_Update_Progress_Value(UpdateProgressBar);
                     // 发送 img_upload_cmd，传入文件路径、图片存储的字地址
-                    serverUpdate_upload.SendImageUploadCommand(binFilePath, imagePosition);
+                    uploadProcess.SendImageUploadCommand(binFilePath, imagePosition);
                     btnUpload.Enabled = true;
              
-                    FrmCustomMessageBox messageBox = new FrmCustomMessageBox(Result.UPDATE_STATUS ? "Upload Successful！" : "Upload Failed: " + Result.ERROR, serverUpdate_upload, this);
+                    FrmCustomMessageBox messageBox = new FrmCustomMessageBox(Result.UPDATE_STATUS ? "Upload Successful！" : "Upload Failed: " + Result.ERROR, uploadProcess, this);
                     messageBox.ShowDialog();
 
                 }

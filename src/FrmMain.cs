@@ -202,7 +202,7 @@ namespace EllaLix
             pictureProduct.Image?.Dispose();
             pictureProduct.Image = File.Exists(imagePath) ? Image.FromFile(imagePath) : null;
             lblVersion.Text = "Firmware Version: " + ProductInfo.currentFwVersion;
-            if (ProductInfo.binFile == 2)
+            if (ProductInfo.binFileCount == 2)
             {
                 lblVersion.Text += "\nUI Version: " + ProductInfo.currentUiVersion;
             }
@@ -211,7 +211,7 @@ namespace EllaLix
             for (int type = 1; type <= 2; type++)
             {
                 // Visible reads false while devicePanel is still hidden, so the flag is kept here.
-                bool shown = type == 1 || ProductInfo.binFile == 2;
+                bool shown = type == 1 || ProductInfo.binFileCount == 2;
                 firmwarePanels[type - 1].Visible = shown;
                 if (shown)
                 {

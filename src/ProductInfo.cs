@@ -9,7 +9,7 @@ namespace EllaLix
         public static void Clear()
         {
             ProductInfo.image = "";
-            ProductInfo.binFile = 0;
+            ProductInfo.binFileCount = 0;
             ProductInfo.modelKey = "";
             ProductInfo.modelName = "";
             ProductInfo.currentModelKey = "";
@@ -19,7 +19,7 @@ namespace EllaLix
 
         public static string image = "";
 
-        public static int binFile = 0;
+        public static int binFileCount = 0;
 
         public static string modelKey = "";
 

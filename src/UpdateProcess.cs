@@ -416,10 +416,10 @@ namespace EllaLix
                                         FirmwareFile.section = fields[0].Split('=')[1].Trim();
 
                                         FirmwareFile firmware_File = new FirmwareFile();
-                                        ProductInfo.binFile = firmware_File.Get_Number_Of_BinFile();
+                                        ProductInfo.binFileCount = firmware_File.Get_Number_Of_BinFile();
 
                                         // 1 个 bin 文件
-                                        if (ProductInfo.binFile == 1)
+                                        if (ProductInfo.binFileCount == 1)
                                         {
                                             if (str.IndexOf("Version=") > -1)
                                             {
